@@ -255,7 +255,7 @@ namespace LanreVel
             var RHS = BSPricingModel.CalcOptionPrice(S, X, r, r - b, sigma, Time, 'p') -                        // European Put Value
                         (1 - Math.Exp((b - r) * Time) * NormalDistribution.CDF(-d1)) * S / q1_; // Plus Early Exercise Premium
             var dRHS = -Math.Exp((b - r) * Time) * NormalDistribution.CDF(-d1) * (1 - 1 / q1_) -                          // dRHS
-                      (1 + Math.Exp((b - r) * Time) * NormalDistribution.CDF(-d1) / (sigma * Math.Sqrt(Time))) / q1_; // dRHS
+                      (1 + Math.Exp((b - r) * Time) * NormalDistribution.PDF(-d1) / (sigma * Math.Sqrt(Time))) / q1_; // dRHS
 
             var i = 0;
             // Stops when the relative residual |X - S - RHS| / X is below EPSILON_VALUE or after
@@ -269,7 +269,7 @@ namespace LanreVel
                 RHS = BSPricingModel.CalcOptionPrice(S, X, r, r - b, sigma, Time, 'p') -                        // European Put Value
                      (1 - Math.Exp((b - r) * Time) * NormalDistribution.CDF(-d1)) * S / q1_; // Plus Early Exercise Premium
                 dRHS = -Math.Exp((b - r) * Time) * NormalDistribution.CDF(-d1) * (1 - 1 / q1_) -                          // dRHS
-                      (1 + Math.Exp((b - r) * Time) * NormalDistribution.CDF(-d1) / (sigma * Math.Sqrt(Time))) / q1_; // dRHS
+                      (1 + Math.Exp((b - r) * Time) * NormalDistribution.PDF(-d1) / (sigma * Math.Sqrt(Time))) / q1_; // dRHS
                 i = i + 1;
             }
             Kp = S;
@@ -296,7 +296,7 @@ namespace LanreVel
             var RHS = BSPricingModel.CalcOptionPrice(S, X, r, r - b, sigma, Time, 'c') +          // European Call Value
             (1 - Math.Exp((b - r) * Time) * NormalDistribution.CDF(d1)) * S / q2_; // Plus Early Exercise Premium
             var dRHS = Math.Exp((b - r) * Time) * NormalDistribution.CDF(d1) * (1 - 1 / q2_) +                          // dRHS
-                      (1 - Math.Exp((b - r) * Time) * NormalDistribution.CDF(d1) / (sigma * Math.Sqrt(Time))) / q2_; // dRHS
+                      (1 - Math.Exp((b - r) * Time) * NormalDistribution.PDF(d1) / (sigma * Math.Sqrt(Time))) / q2_; // dRHS
             var i = 0;
             // Same stopping rule as the put solver: relative residual below EPSILON_VALUE or the
             // iteration cap, and the last S is returned either way.
@@ -308,7 +308,7 @@ namespace LanreVel
                 RHS = BSPricingModel.CalcOptionPrice(S, X, r, r - b, sigma, Time, 'c') +          // European Call Value
                     (1 - Math.Exp((b - r) * Time) * NormalDistribution.CDF(d1)) * S / q2_; // Plus Early Exercise Premium
                 dRHS = Math.Exp((b - r) * Time) * NormalDistribution.CDF(d1) * (1 - 1 / q2_) +                          // dRHS
-                      (1 - Math.Exp((b - r) * Time) * NormalDistribution.CDF(d1) / (sigma * Math.Sqrt(Time))) / q2_;   // dRHS
+                      (1 - Math.Exp((b - r) * Time) * NormalDistribution.PDF(d1) / (sigma * Math.Sqrt(Time))) / q2_;   // dRHS
                 i = i + 1;
             }
             return S;
