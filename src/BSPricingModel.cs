@@ -185,7 +185,7 @@ namespace LanreVel
 					return (double.NaN);
 				}
 
-				if (optionPrice - valueToAddToBeat <= 1e-08)
+				if (optionPrice - valueToAddToBeat * Math.Exp(-r * t) <= 1e-08)
 				{
 					return (double.NaN);
 				}

@@ -366,8 +366,8 @@ namespace LanreVel
 
         /// <summary>
         /// Implied volatility by bisection on sigma in [0, 10] against the American price. Returns
-        /// NaN on bad input, on a price not above forward intrinsic, or when the iteration budget
-        /// runs out.
+        /// NaN on bad input, on a price not above discounted forward intrinsic, or when the
+        /// iteration budget runs out.
         /// </summary>
         public static double CalcIV(double optionPrice, double S, double K, double r, double d, double t, 
             char type, double epsilon = 0.0001, int maxIteration = 200)
@@ -383,8 +383,8 @@ namespace LanreVel
             if (double.IsNaN(epsilon) || double.IsInfinity(epsilon) || epsilon == double.NaN || epsilon <= LanreVelConstant.EPSILON_VALUE) return double.NaN;
             if (maxIteration <= 0) return double.NaN;
 
-            // Intrinsic value is taken on the forward. With S = K = 100 and r = d, FV = 100, so a
-            // call must cost more than 0.
+            // The value at zero volatility is the forward intrinsic discounted by e^(-rt). With
+            // S = K = 100 and r = d, FV = 100, so a call must cost more than 0.
             var FV = S * Math.Exp((r - d) * t);
             var b = double.NaN;
             if (type == 'c' || type == 'C') 
@@ -400,8 +400,8 @@ namespace LanreVel
                 return double.NaN;
             }
 
-            // A price at or below forward intrinsic has no volatility solution.
-            if ((optionPrice - b) <= LanreVelConstant.EPSILON_VALUE) 
+            // A price at or below the discounted forward intrinsic has no volatility solution.
+            if ((optionPrice - b * Math.Exp(-r * t)) <= LanreVelConstant.EPSILON_VALUE) 
             {
                 return double.NaN;
             }
