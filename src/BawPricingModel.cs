@@ -171,8 +171,9 @@ namespace LanreVel
 
             var m = 2 * b / Math.Pow(sigma, 2);
             // The (1 - e^(-rT)) factor makes this the finite-maturity n. With r = 0.05 and T = 1
-            // it divides by about 0.0488, making n about 20.5 times 2r/sigma^2.
-            var n = 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
+            // it divides by about 0.0488, making n about 20.5 times 2r/sigma^2. At r = 0 it takes
+            // its limit 2/(sigma^2 T).
+            var n = r == 0 ? 2 / (Math.Pow(sigma, 2) * Time) : 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
 
             var d1 = (Math.Log(Kp / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
             // Negative root of q^2 + (m-1)q - n = 0, so (S/Kp)^q1 shrinks the premium as S rises
@@ -210,7 +211,7 @@ namespace LanreVel
                 if (double.IsNaN(Kc)) return double.NaN;
 
                 var m = 2 * b / Math.Pow(sigma, 2);
-                var n = 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
+                var n = r == 0 ? 2 / (Math.Pow(sigma, 2) * Time) : 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
 
                 var d1 = (Math.Log(Kc / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
                 // Positive root of q^2 + (m-1)q - n = 0, so (S/Kc)^q2 shrinks the premium as S
@@ -246,7 +247,7 @@ namespace LanreVel
             // Seed lies between the perpetual critical price and the strike, weighted by e^h1.
             var S = SPut_infinity + (X - SPut_infinity) * Math.Exp(h1);
 
-            var m2 = 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
+            var m2 = r == 0 ? 2 / (Math.Pow(sigma, 2) * Time) : 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
             var d1 = (Math.Log(S / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
             // Finite-maturity q1, the exponent of the equation actually solved.
             var q1_ = (-(m - 1) - Math.Sqrt(Math.Pow(m - 1, 2) + 4 * m2)) / 2; // q1
@@ -289,7 +290,7 @@ namespace LanreVel
             // Seed lies between the strike and the perpetual critical price, weighted by 1 - e^h2.
             var S = X + (SCall_infinity - X)*(1 - Math.Exp(h2));
 
-            var m2 = 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
+            var m2 = r == 0 ? 2 / (Math.Pow(sigma, 2) * Time) : 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
             var d1 = (Math.Log(S / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
             var q2_ = (-(m - 1) + Math.Sqrt(Math.Pow(m - 1, 2) + 4 * m2)) / 2; // q2
             var LHS = S - X;

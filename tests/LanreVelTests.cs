@@ -115,6 +115,12 @@ namespace LanreVel.Tests
                 >= BSPricingModel.CalcOptionPrice(80, 100, 0.001, 0.01, 0.05, 0.01, 'p'));
             Assert.True(BAWPricingModel.CalcOptionPrice(200, 100, 0.05, 0.01, 0.2, 0.01, 'c')
                 >= BSPricingModel.CalcOptionPrice(200, 100, 0.05, 0.01, 0.2, 0.01, 'c'));
+
+            // At r = 0 an early put exercise earns nothing, and a call with a dividend still has a premium.
+            Assert.Equal(BSPricingModel.CalcOptionPrice(100, 100, 0, 0, 0.2, 1, 'p'),
+                BAWPricingModel.CalcOptionPrice(100, 100, 0, 0, 0.2, 1, 'p'), 4);
+            Assert.True(BAWPricingModel.CalcOptionPrice(100, 100, 0, 0.04, 0.2, 1, 'c')
+                > BSPricingModel.CalcOptionPrice(100, 100, 0, 0.04, 0.2, 1, 'c'));
         }
 
         [Fact]
