@@ -301,9 +301,9 @@ namespace LanreVel
 			} while (Math.Abs(optionPrice - temp_sigma) >= epsilon && maxIteration >= 0);
 			
 
-			// A loop that ran out of iterations gives NaN, even if the last step came within
+			// A loop that ran out of iterations gives NaN, unless the last step came within
 			// epsilon.
-			if (maxIteration > 0) 
+			if (Math.Abs(optionPrice - temp_sigma) < epsilon) 
 			{
 				return (impliedMatrixVol); 
 			}

@@ -480,8 +480,8 @@ namespace LanreVel
             } while (Math.Abs(optionPrice - tmpPrice2) >= epsilon && maxIteration >= 0);
 
 
-            // Reaching here by convergence keeps budget above zero; an exhausted budget gives NaN.
-            if(maxIteration > 0)
+            // Reaching here by convergence returns the estimate; an exhausted budget gives NaN.
+            if(Math.Abs(optionPrice - tmpPrice2) < epsilon)
             {
                 return cnt;
             }
