@@ -190,21 +190,21 @@ namespace LanreVel
 					return (double.NaN);
 				}
 
-			double impliedMatrixVol = 0.00;
+			double impliedVol = 0.00;
 			// Unused after this point.
 			int tempMaximum = maxIteration;
 			// The search runs between 0 and 10, that is 0% to 1000% volatility, by halving the
 			// interval.
 			double start_try_sigma = 10.0;
 			double end_sigma = double.NaN;
-			double temp_sigma = double.NaN;
+			double end_sigma_price = double.NaN;
 
 			double temp_sigma_price = CalcOptionPrice(S, K, r, d, start_try_sigma, t, type);
-			int super_fast_check = 0;
+			int near_miss_count = 0;
 			// This limit holds the volatility whose price is above the target, so it starts at the
 			// top of the range.
-			double lower_sigma_limit = start_try_sigma;
-			double upper_sigma_limit = 0.00;
+			double upper_sigma_limit = start_try_sigma;
+			double lower_sigma_limit = 0.00;
 
 			// The first probe is the midpoint, 5. If its price is above the target, the next probe
 			// is 2.5, otherwise 7.5.
@@ -233,79 +233,79 @@ namespace LanreVel
 					return (double.NaN);
 				}
 
-				temp_sigma = CalcOptionPrice(S, K, r, d, end_sigma, t, type);
-				if (temp_sigma == double.NaN || double.IsNaN(temp_sigma) || double.IsInfinity(temp_sigma))
+				end_sigma_price = CalcOptionPrice(S, K, r, d, end_sigma, t, type);
+				if (end_sigma_price == double.NaN || double.IsNaN(end_sigma_price) || double.IsInfinity(end_sigma_price))
 				{
 					return (double.NaN);
 				}
 
-				// This is the volatility that produced temp_sigma, not the next midpoint, so the
+				// This is the volatility that produced end_sigma_price, not the next midpoint, so the
 				// result always matches the last priced volatility.
-				impliedMatrixVol = end_sigma;
+				impliedVol = end_sigma;
 
 				// overzealous checking when very little is left
 				// price expectecd to be at least something
-				if (Math.Abs(impliedMatrixVol) < 1e-08)
+				if (Math.Abs(impliedVol) < 1e-08)
 				{
-					impliedMatrixVol = 0.00;
+					impliedVol = 0.00;
 				}
 
 				// Upper vol limit is 1000% lets say since who awnts more vol than that
-				if (Math.Abs(impliedMatrixVol) > 10)
+				if (Math.Abs(impliedVol) > 10)
 				{
-					impliedMatrixVol = 10;
+					impliedVol = 10;
 				}
 
 				
-				if (temp_sigma == optionPrice)
+				if (end_sigma_price == optionPrice)
 				{
 					// our previous option pricing estimate is equal a solution for the option price
-					return (impliedMatrixVol);
+					return (impliedVol);
 				}
 				
 
 				// if previous sigma price is higher than the option price then bring down the high sigma limit
-				if (temp_sigma > optionPrice)
+				if (end_sigma_price > optionPrice)
 				{
 					// The price rises with volatility, so a price above the target moves the high
 					// end of the interval down.
-					lower_sigma_limit = end_sigma;
+					upper_sigma_limit = end_sigma;
 				}
 				else 
 				{
 					// we need to insreas our start point since our target price is higher than our last calculated price
-					upper_sigma_limit = end_sigma;
+					lower_sigma_limit = end_sigma;
 				}
 
 				// The next probe is the midpoint of the narrowed interval.
-				end_sigma = (upper_sigma_limit + lower_sigma_limit) / 2;
+				end_sigma = (lower_sigma_limit + upper_sigma_limit) / 2;
 				// escape when getting desperate
 				maxIteration--;
 				
 				
 				// Counts iterations whose error lies between epsilon and 20 times epsilon.
-				if (Math.Abs(optionPrice - temp_sigma) >= epsilon && Math.Abs(optionPrice - temp_sigma) <= epsilon * 20)
+				if (Math.Abs(optionPrice - end_sigma_price) >= epsilon && Math.Abs(optionPrice - end_sigma_price) <= epsilon * 20)
 				{
 					// getting close at near iterations incremental portions reducing by some significance 1 cent off is huge
-					super_fast_check++;
+					near_miss_count++;
 				}
 
 				// almost find in the IV quick go quick mode
-				if (super_fast_check >= 60)
+				if (near_miss_count >= 60)
 				{
 					// After 60 such near misses the current volatility is accepted, even though it
 					// is not within epsilon.
-					return (impliedMatrixVol);
+					return (impliedVol);
 				}
 				
-			} while (Math.Abs(optionPrice - temp_sigma) >= epsilon && maxIteration >= 0);
+			} while (Math.Abs(optionPrice - end_sigma_price) >= epsilon && maxIteration >= 0);
 			
 
 			// A loop that ran out of iterations gives NaN, unless the last step came within
 			// epsilon.
-			if (Math.Abs(optionPrice - temp_sigma) < epsilon) 
+			if (Math.Abs(optionPrice - end_sigma_price) < epsilon) 
 			{
-				return (impliedMatrixVol); 
+				return (impliedVol); 
 			}
 			else 
 			{
