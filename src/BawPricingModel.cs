@@ -387,14 +387,14 @@ namespace LanreVel
             // The value at zero volatility is the forward intrinsic discounted by e^(-rt). With
             // S = K = 100 and r = d, FV = 100, so a call must cost more than 0.
             var FV = S * Math.Exp((r - d) * t);
-            var b = double.NaN;
+            var forwardIntrinsic = double.NaN;
             if (type == 'c' || type == 'C') 
             {
-                b = FV - K;
+                forwardIntrinsic = FV - K;
             } 
             else if (type == 'p' || type == 'P') 
             {
-                b = K - FV;
+                forwardIntrinsic = K - FV;
             }
             else 
             {
@@ -402,12 +402,12 @@ namespace LanreVel
             }
 
             // A price at or below the discounted forward intrinsic has no volatility solution.
-            if ((optionPrice - b * Math.Exp(-r * t)) <= LanreVelConstant.EPSILON_VALUE) 
+            if ((optionPrice - forwardIntrinsic * Math.Exp(-r * t)) <= LanreVelConstant.EPSILON_VALUE) 
             {
                 return double.NaN;
             }
 
-            var cnt = 0.0;
+            var impliedVol = 0.0;
             var iterLimit = maxIteration;
 
             // Volatility 10 (1000%) is the upper search bound.
@@ -417,10 +417,9 @@ namespace LanreVel
             var tmpPrice = CalcOptionPrice(S, K, r, d, UP, t, type);
 
             var count = 0;
-            // LOW tracks the upper volatility bound, where the price is too high, and HIGH the
-            // lower bound, which starts at 0.
-            var LOW = UP;
-            var HIGH = 0.0;
+            // upperSigma is the volatility where the price is too high; lowerSigma starts at 0.
+            var upperSigma = UP;
+            var lowerSigma = 0.0;
             med = UP / 2;
             do
             {
@@ -447,24 +446,24 @@ namespace LanreVel
                 }
 
                 // The returned estimate is clamped to [0, 10].
-                cnt = med;
-                if (Math.Abs(cnt) < LanreVelConstant.EPSILON_VALUE) cnt = 0;
-                if (Math.Abs(cnt) > 10) cnt = 10;
+                impliedVol = med;
+                if (Math.Abs(impliedVol) < LanreVelConstant.EPSILON_VALUE) impliedVol = 0;
+                if (Math.Abs(impliedVol) > 10) impliedVol = 10;
 
                 if (tmpPrice2 == optionPrice)
                 {
-                    return cnt;
+                    return impliedVol;
                 }
                 if (tmpPrice2 > optionPrice)
                 {
-                    LOW = med;
+                    upperSigma = med;
                 }
                 else
                 {
-                    HIGH = med;
+                    lowerSigma = med;
                 }
 
-                med = (LOW + HIGH) / 2;
+                med = (upperSigma + lowerSigma) / 2;
                 maxIteration--;
                 // Counts passes whose error is within 20 * epsilon without meeting epsilon, e.g.
                 // 0.0001 to 0.002 by default. Sixty such passes end the search with the current
@@ -475,7 +474,7 @@ namespace LanreVel
                 }
                 if (count >= 60)
                 {
-                    return cnt;
+                    return impliedVol;
                 }
             } while (Math.Abs(optionPrice - tmpPrice2) >= epsilon && maxIteration >= 0);
 
@@ -483,7 +482,7 @@ namespace LanreVel
             // Reaching here by convergence returns the estimate; an exhausted budget gives NaN.
             if(Math.Abs(optionPrice - tmpPrice2) < epsilon)
             {
-                return cnt;
+                return impliedVol;
             }
             return double.NaN;
         }
