@@ -191,8 +191,6 @@ namespace LanreVel
 				}
 
 			double impliedVol = 0.00;
-			// Unused after this point.
-			int tempMaximum = maxIteration;
 			// The search runs between 0 and 10, that is 0% to 1000% volatility, by halving the
 			// interval.
 			double start_try_sigma = 10.0;

@@ -236,7 +236,6 @@ namespace LanreVel
 
         private static double bawKp(double X, double Time, double r, double b, double sigma)
         {
-            double Kp = 0;
             var m = 2 * b / Math.Pow(sigma, 2);
             // This n has no time factor: it gives the infinite-maturity root, used only to seed
             // the iteration.
@@ -252,7 +251,6 @@ namespace LanreVel
             // Finite-maturity q1, the exponent of the equation actually solved.
             var q1_ = (-(m - 1) - Math.Sqrt(Math.Pow(m - 1, 2) + 4 * m2)) / 2; // q1
 
-            var LHS = X - S;
             var RHS = BSPricingModel.CalcOptionPrice(S, X, r, r - b, sigma, Time, 'p') -                        // European Put Value
                         (1 - Math.Exp((b - r) * Time) * NormalDistribution.CDF(-d1)) * S / q1_; // Plus Early Exercise Premium
             var dRHS = -Math.Exp((b - r) * Time) * NormalDistribution.CDF(-d1) * (1 - 1 / q1_) -                          // dRHS
@@ -266,15 +264,13 @@ namespace LanreVel
                 // Newton step on X - S = RHS(S), with RHS linearised by its slope dRHS.
                 S = (X - (RHS - dRHS * S)) / (1 + dRHS);// S(i + 1) = (K - (RHS - dRHS * S(i))) / (1 + dRHS)
                 d1 = (Math.Log(S / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
-                LHS = X - S;
                 RHS = BSPricingModel.CalcOptionPrice(S, X, r, r - b, sigma, Time, 'p') -                        // European Put Value
                      (1 - Math.Exp((b - r) * Time) * NormalDistribution.CDF(-d1)) * S / q1_; // Plus Early Exercise Premium
                 dRHS = -Math.Exp((b - r) * Time) * NormalDistribution.CDF(-d1) * (1 - 1 / q1_) -                          // dRHS
                       (1 + Math.Exp((b - r) * Time) * NormalDistribution.PDF(-d1) / (sigma * Math.Sqrt(Time))) / q1_; // dRHS
                 i = i + 1;
             }
-            Kp = S;
-            return Kp;
+            return S;
         }
 
         private static double bawKc(double X, double Time, double r,
@@ -293,7 +289,6 @@ namespace LanreVel
             var m2 = r == 0 ? 2 / (Math.Pow(sigma, 2) * Time) : 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
             var d1 = (Math.Log(S / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
             var q2_ = (-(m - 1) + Math.Sqrt(Math.Pow(m - 1, 2) + 4 * m2)) / 2; // q2
-            var LHS = S - X;
             var RHS = BSPricingModel.CalcOptionPrice(S, X, r, r - b, sigma, Time, 'c') +          // European Call Value
             (1 - Math.Exp((b - r) * Time) * NormalDistribution.CDF(d1)) * S / q2_; // Plus Early Exercise Premium
             var dRHS = Math.Exp((b - r) * Time) * NormalDistribution.CDF(d1) * (1 - 1 / q2_) +                          // dRHS
@@ -305,7 +300,6 @@ namespace LanreVel
             {
                 S = (X + RHS - dRHS * S) / (1 - dRHS);// S(i + 1) = (K + RHS - dRHS * S(i)) / (1 - dRHS)
                 d1 = (Math.Log(S / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
-                LHS = S - X;
                 RHS = BSPricingModel.CalcOptionPrice(S, X, r, r - b, sigma, Time, 'c') +          // European Call Value
                     (1 - Math.Exp((b - r) * Time) * NormalDistribution.CDF(d1)) * S / q2_; // Plus Early Exercise Premium
                 dRHS = Math.Exp((b - r) * Time) * NormalDistribution.CDF(d1) * (1 - 1 / q2_) +                          // dRHS
@@ -408,7 +402,6 @@ namespace LanreVel
             }
 
             var impliedVol = 0.0;
-            var iterLimit = maxIteration;
 
             // Volatility 10 (1000%) is the upper search bound.
             var UP = 10.0;
