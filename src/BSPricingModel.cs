@@ -26,12 +26,12 @@ namespace LanreVel
 
 			// Spot, strike, sigma and t must be above 1e-08 because d1 takes Log(S / K) and
 			// divides by sigma * Sqrt(t).
-			if (double.IsNaN(S) || double.IsInfinity(S) || S == double.NaN || S <= 1e-08)
+			if (double.IsNaN(S) || double.IsInfinity(S) || S == double.NaN || S <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
 
-			if (double.IsNaN(K) || double.IsInfinity(K) || K == double.NaN || K <= 1e-08)
+			if (double.IsNaN(K) || double.IsInfinity(K) || K == double.NaN || K <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
@@ -48,12 +48,12 @@ namespace LanreVel
 				return (double.NaN);
 			}
 
-			if (double.IsNaN(sigma) || double.IsInfinity(sigma) || sigma == double.NaN || sigma <= 1e-08)
+			if (double.IsNaN(sigma) || double.IsInfinity(sigma) || sigma == double.NaN || sigma <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
 
-			if (double.IsNaN(t) || double.IsInfinity(t) || t == double.NaN || t <= 1e-08)
+			if (double.IsNaN(t) || double.IsInfinity(t) || t == double.NaN || t <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
@@ -127,12 +127,12 @@ namespace LanreVel
 				return (double.NaN);
 			}
 
-			if (double.IsNaN(S) || double.IsInfinity(S) || S == double.NaN || S <= 1e-08)
+			if (double.IsNaN(S) || double.IsInfinity(S) || S == double.NaN || S <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
 
-			if (double.IsNaN(K) || double.IsInfinity(K) || K == double.NaN || K <= 1e-08)
+			if (double.IsNaN(K) || double.IsInfinity(K) || K == double.NaN || K <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
@@ -147,18 +147,18 @@ namespace LanreVel
 				return (double.NaN);
 			}
 
-			if (double.IsNaN(t) || double.IsInfinity(t) || t == double.NaN || t <= 1e-08)
+			if (double.IsNaN(t) || double.IsInfinity(t) || t == double.NaN || t <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
 
 			// The price must be positive, since a price of zero has no volatility that matches it.
-			if (double.IsNaN(optionPrice) || double.IsInfinity(optionPrice) || optionPrice == double.NaN || optionPrice <= 1e-08)
+			if (double.IsNaN(optionPrice) || double.IsInfinity(optionPrice) || optionPrice == double.NaN || optionPrice <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
 
-			if (double.IsNaN(epsilon) || double.IsInfinity(epsilon) || epsilon == double.NaN || epsilon <= 1e-08)
+			if (double.IsNaN(epsilon) || double.IsInfinity(epsilon) || epsilon == double.NaN || epsilon <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
@@ -185,7 +185,7 @@ namespace LanreVel
 					return (double.NaN);
 				}
 
-				if (optionPrice - valueToAddToBeat * Math.Exp(-r * t) <= 1e-08)
+				if (optionPrice - valueToAddToBeat * Math.Exp(-r * t) <= LanreVelConstant.EPSILON_VALUE)
 				{
 					return (double.NaN);
 				}
@@ -243,15 +243,15 @@ namespace LanreVel
 
 				// overzealous checking when very little is left
 				// price expectecd to be at least something
-				if (Math.Abs(impliedVol) < 1e-08)
+				if (Math.Abs(impliedVol) < LanreVelConstant.EPSILON_VALUE)
 				{
 					impliedVol = 0.00;
 				}
 
 				// Upper vol limit is 1000% lets say since who awnts more vol than that
-				if (Math.Abs(impliedVol) > 10)
+				if (Math.Abs(impliedVol) > start_try_sigma)
 				{
-					impliedVol = 10;
+					impliedVol = start_try_sigma;
 				}
 
 				

@@ -441,7 +441,7 @@ namespace LanreVel
                 // The returned estimate is clamped to [0, 10].
                 impliedVol = med;
                 if (Math.Abs(impliedVol) < LanreVelConstant.EPSILON_VALUE) impliedVol = 0;
-                if (Math.Abs(impliedVol) > 10) impliedVol = 10;
+                if (Math.Abs(impliedVol) > UP) impliedVol = UP;
 
                 if (tmpPrice2 == optionPrice)
                 {

@@ -18,12 +18,12 @@ namespace LanreVel
 		public static double CalcIntrinsicValue(double S, double K, char type, char exerciseStyle = 'e')
 		{
 			// Spot and strike must be positive, as in the pricing code.
-			if (double.IsNaN(S) || double.IsInfinity(S) || S == double.NaN || S <= 1e-08)
+			if (double.IsNaN(S) || double.IsInfinity(S) || S == double.NaN || S <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
 
-			if (double.IsNaN(K) || double.IsInfinity(K) || K == double.NaN || K <= 1e-08)
+			if (double.IsNaN(K) || double.IsInfinity(K) || K == double.NaN || K <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
@@ -65,17 +65,17 @@ namespace LanreVel
 		/// <returns>Option time value as a double</returns>
 		public static double CalcTimeValue(double optionPrice, double S, double K, char type, char exerciseStyle = 'e')
 		{
-			if (double.IsNaN(S) || double.IsInfinity(S) || S == double.NaN || S <= 1e-08)
+			if (double.IsNaN(S) || double.IsInfinity(S) || S == double.NaN || S <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
 
-			if (double.IsNaN(K) || double.IsInfinity(K) || K == double.NaN || K <= 1e-08)
+			if (double.IsNaN(K) || double.IsInfinity(K) || K == double.NaN || K <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
 
-			if (double.IsNaN(optionPrice) || double.IsInfinity(optionPrice) || optionPrice == double.NaN || optionPrice <= 1e-08)
+			if (double.IsNaN(optionPrice) || double.IsInfinity(optionPrice) || optionPrice == double.NaN || optionPrice <= LanreVelConstant.EPSILON_VALUE)
 			{
 				return (double.NaN);
 			}
