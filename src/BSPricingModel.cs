@@ -197,7 +197,7 @@ namespace LanreVel
 			double end_sigma = double.NaN;
 			double end_sigma_price = double.NaN;
 
-			double temp_sigma_price = CalcOptionPrice(S, K, r, d, start_try_sigma, t, type);
+			double start_try_sigma_price = CalcOptionPrice(S, K, r, d, start_try_sigma, t, type);
 			int near_miss_count = 0;
 			// This limit holds the volatility whose price is above the target, so it starts at the
 			// top of the range.
@@ -212,13 +212,13 @@ namespace LanreVel
 			do
 			{
 				// if the price for our initial calculation failed, escape
-				if (double.IsNaN(temp_sigma_price) || temp_sigma_price == double.NaN)
+				if (double.IsNaN(start_try_sigma_price) || start_try_sigma_price == double.NaN)
 				{
 					return (double.NaN);
 				}
 
 				// return the starting vol if the option is worth at least as much as at that vol
-				if (optionPrice >= temp_sigma_price)
+				if (optionPrice >= start_try_sigma_price)
 				{
 					// A target at or above the price at volatility 10 returns 10 itself and is not
 					// searched.
