@@ -170,10 +170,7 @@ namespace LanreVel
             if (double.IsNaN(Kp)) return double.NaN;
 
             var m = 2 * b / Math.Pow(sigma, 2);
-            // The (1 - e^(-rT)) factor makes this the finite-maturity n. With r = 0.05 and T = 1
-            // it divides by about 0.0488, making n about 20.5 times 2r/sigma^2. At r = 0 it takes
-            // its limit 2/(sigma^2 T).
-            var n = r == 0 ? 2 / (Math.Pow(sigma, 2) * Time) : 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
+            var n = finiteMaturityN(r, sigma, Time);
 
             var d1 = (Math.Log(Kp / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
             // Negative root of q^2 + (m-1)q - n = 0, so (S/Kp)^q1 shrinks the premium as S rises
@@ -211,7 +208,7 @@ namespace LanreVel
                 if (double.IsNaN(Kc)) return double.NaN;
 
                 var m = 2 * b / Math.Pow(sigma, 2);
-                var n = r == 0 ? 2 / (Math.Pow(sigma, 2) * Time) : 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
+                var n = finiteMaturityN(r, sigma, Time);
 
                 var d1 = (Math.Log(Kc / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
                 // Positive root of q^2 + (m-1)q - n = 0, so (S/Kc)^q2 shrinks the premium as S
@@ -234,6 +231,14 @@ namespace LanreVel
             return Value;
         }
 
+        private static double finiteMaturityN(double r, double sigma, double Time)
+        {
+            // The (1 - e^(-rT)) factor makes this the finite-maturity n. With r = 0.05 and T = 1
+            // it divides by about 0.0488, making n about 20.5 times 2r/sigma^2. At r = 0 it takes
+            // its limit 2/(sigma^2 T).
+            return r == 0 ? 2 / (Math.Pow(sigma, 2) * Time) : 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
+        }
+
         private static double bawKp(double X, double Time, double r, double b, double sigma)
         {
             var m = 2 * b / Math.Pow(sigma, 2);
@@ -246,7 +251,7 @@ namespace LanreVel
             // Seed lies between the perpetual critical price and the strike, weighted by e^h1.
             var S = SPut_infinity + (X - SPut_infinity) * Math.Exp(h1);
 
-            var m2 = r == 0 ? 2 / (Math.Pow(sigma, 2) * Time) : 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
+            var m2 = finiteMaturityN(r, sigma, Time);
             var d1 = (Math.Log(S / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
             // Finite-maturity q1, the exponent of the equation actually solved.
             var q1_ = (-(m - 1) - Math.Sqrt(Math.Pow(m - 1, 2) + 4 * m2)) / 2; // q1
@@ -286,7 +291,7 @@ namespace LanreVel
             // Seed lies between the strike and the perpetual critical price, weighted by 1 - e^h2.
             var S = X + (SCall_infinity - X)*(1 - Math.Exp(h2));
 
-            var m2 = r == 0 ? 2 / (Math.Pow(sigma, 2) * Time) : 2 * r / (Math.Pow(sigma, 2) * (1 - Math.Exp(-r * Time)));
+            var m2 = finiteMaturityN(r, sigma, Time);
             var d1 = (Math.Log(S / X) + (b + Math.Pow(sigma, 2) / 2) * Time) / (sigma * Math.Sqrt(Time));
             var q2_ = (-(m - 1) + Math.Sqrt(Math.Pow(m - 1, 2) + 4 * m2)) / 2; // q2
             var RHS = BSPricingModel.CalcOptionPrice(S, X, r, r - b, sigma, Time, 'c') +          // European Call Value
